@@ -100,8 +100,7 @@ namespace Gifster.ViewModels
         public double Scale
         {
             get { return _scale; }
-            // Raises "ScaleRatio", not "Scale", so bindings to Scale are not told of the change.
-            set { _scale = value; RaisePropChanged("ScaleRatio"); }
+            set { _scale = value; RaisePropChanged("Scale"); }
         }
 
         /// <summary>
@@ -242,10 +241,9 @@ namespace Gifster.ViewModels
 
                 CaptureSettings settings = new CaptureSettings(Capture.Region) { Fps = Fps, CaptureThumb = CaptureThumb, CaptureMouseCursor = CaptureMouseCursor, Scale = Scale };
 
-                // The timestamp has second resolution and uses a 12-hour clock with no AM/PM, so
-                // two captures in the same second, or twelve hours apart, get the same name and
-                // FileMode.Create overwrites the earlier file.
-                var now = DateTime.Now.ToString("MM-dd-yy-hh-mm-ss");
+                // The timestamp has second resolution, so two captures in the same second get the
+                // same name and FileMode.Create overwrites the earlier file.
+                var now = DateTime.Now.ToString("MM-dd-yy-HH-mm-ss");
                 var path = string.Format("{0}\\{1}", OutputFolder, now);
                 // Recent is assigned inside the expression, so the explorer shortcut points at
                 // this recording before any frame is written.
@@ -281,7 +279,7 @@ namespace Gifster.ViewModels
 
             CaptureSettings settings = new CaptureSettings(Capture.Region) { Fps = Fps, CaptureThumb = CaptureThumb, CaptureMouseCursor = CaptureMouseCursor, Scale = Scale };
 
-            var now = DateTime.Now.ToString("MM-dd-yy-hh-mm-ss");
+            var now = DateTime.Now.ToString("MM-dd-yy-HH-mm-ss");
             var path = string.Format("{0}\\{1}", OutputFolder, now);
             settings.ScreenshotStream = new FileStream(Recent = (path + ".jpg"), FileMode.Create);
 
@@ -365,8 +363,8 @@ namespace Gifster.ViewModels
             }, x => true);
 
 
-            // Runs in the constructor, before RestoreSettings, so it only sees a null field and
-            // always sets the default folder.
+            // The base constructor has already restored the settings, so this fills in the default
+            // folder only when the saved one is empty.
             if (string.IsNullOrEmpty(OutputFolder))
             {
                 OutputFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Gifster";

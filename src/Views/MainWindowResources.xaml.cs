@@ -4,7 +4,7 @@ namespace Gifster.Views
     /// <summary>
     /// Empty code-behind class so the resource dictionary can be given a class type.
     /// </summary>
-    public class MainWindowResourcesClass : ResourceDictionary
+    public partial class MainWindowResourcesClass : ResourceDictionary
     {
 
     }
