@@ -241,9 +241,8 @@ namespace Gifster.ViewModels
 
                 CaptureSettings settings = new CaptureSettings(Capture.Region) { Fps = Fps, CaptureThumb = CaptureThumb, CaptureMouseCursor = CaptureMouseCursor, Scale = Scale };
 
-                // The timestamp has second resolution, so two captures in the same second get the
-                // same name and FileMode.Create overwrites the earlier file.
-                var now = DateTime.Now.ToString("MM-dd-yy-HH-mm-ss");
+                // The timestamp goes down to the millisecond, so each capture gets its own name.
+                var now = DateTime.Now.ToString("MM-dd-yy-HH-mm-ss-fff");
                 var path = string.Format("{0}\\{1}", OutputFolder, now);
                 // Recent is assigned inside the expression, so the explorer shortcut points at
                 // this recording before any frame is written.
@@ -279,7 +278,7 @@ namespace Gifster.ViewModels
 
             CaptureSettings settings = new CaptureSettings(Capture.Region) { Fps = Fps, CaptureThumb = CaptureThumb, CaptureMouseCursor = CaptureMouseCursor, Scale = Scale };
 
-            var now = DateTime.Now.ToString("MM-dd-yy-HH-mm-ss");
+            var now = DateTime.Now.ToString("MM-dd-yy-HH-mm-ss-fff");
             var path = string.Format("{0}\\{1}", OutputFolder, now);
             settings.ScreenshotStream = new FileStream(Recent = (path + ".jpg"), FileMode.Create);
 
@@ -304,15 +303,16 @@ namespace Gifster.ViewModels
             Capture.Visibility = Visibility.Visible;
 
             // Stop runs before Dispose, and the field is then cleared so a later start builds a
-            // new capture; calling this while idle throws on the null field.
+            // new capture; callers call this only while recording.
             ScreenCapture.Stop();
             ScreenCapture.Dispose();
             ScreenCapture = null;
 
             Timer.Stop();
-            // Resets the display to zero time; this happens after Timer.Stop, so an Elapsed
-            // already queued may still overwrite it once.
-            TimerText = TIMER_TEXT;
+            // Resets the display to zero time; the lock and the Recording check keep an Elapsed
+            // already queued from overwriting it.
+            lock (Timer)
+                TimerText = TIMER_TEXT;
         }
 
         /// <summary>
@@ -349,7 +349,8 @@ namespace Gifster.ViewModels
 
             StopCommand = new Command(x =>
             {
-                StopCapture();
+                if (Recording)
+                    StopCapture();
             }, x => true);
 
             OpenSelectOutputFolderCommand = new Command(x =>
@@ -377,7 +378,9 @@ namespace Gifster.ViewModels
             Timer.Elapsed += (s, e) =>
             {
                 // Formatted with hh, so the display wraps after 24 hours.
-                TimerText = DateTime.Now.Subtract(TimerDate).ToString(@"hh\:mm\:ss");
+                lock (Timer)
+                    if (Recording)
+                        TimerText = DateTime.Now.Subtract(TimerDate).ToString(@"hh\:mm\:ss");
             };       
         }
         #endregion
