@@ -221,8 +221,7 @@ namespace Gifster.ViewModels
             System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
                 FolderBrowserDialog dlg = new FolderBrowserDialog() { SelectedPath = OutputFolder };
-                var result = dlg.ShowDialog();
-                if (result == WF.DialogResult.OK)
+                if (dlg.ShowDialog() == WF.DialogResult.OK)
                     OutputFolder = dlg.SelectedPath;
             });
         }
